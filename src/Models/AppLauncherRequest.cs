@@ -1,0 +1,53 @@
+using AppLauncherHubModule.Constants;
+using Intel.Unite.Common.Command;
+using Intel.Unite.Common.Command.Serialize;
+using Newtonsoft.Json;
+using System;
+
+namespace AppLauncherHubModule.Models
+{
+	/// <summary>
+	/// Command broadcast to every instance of this module; it carries a free-text MessageProperty.
+	/// </summary>
+	public class AppLauncherRequest : CommandBase
+	{
+		public AppLauncherRequest(ICommandSerializer commandSerializer) : base(commandSerializer)
+		{
+		}
+
+		public string MessageProperty { get; set; }
+
+		public override Message ToMessage()
+		{
+			// DataType 2 tells the receiver which command type to deserialize; it must stay
+			// distinct from the types of the other commands.
+			var message = new Message()
+			{
+				Priority = MessagePriority.High,
+				Data = CommandSerializer.Serialize(this),
+				DataType = 2,
+				SourceModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetId = MessageConstants.TargetBroadcastId,
+				TargetModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+			};
+
+			return message;
+		}
+
+		/// <summary>
+		/// Logs just the type name, never the payload.
+		/// </summary>
+		public override string PrintObject()
+		{
+			return this.GetType().Name ?? "";
+		}
+	}
+
+	/// <summary>
+	/// Plain holder for MessageProperty, used apart from the command class.
+	/// </summary>
+	public class JsonMessageObject
+	{
+		public string MessageProperty;
+	}
+}

@@ -1,0 +1,38 @@
+using AppLauncherHubModule.Constants;
+using Intel.Unite.Common.Command;
+using Intel.Unite.Common.Command.Serialize;
+using System;
+
+namespace AppLauncherHubModule.Models
+{
+	/// <summary>
+	/// Broadcast command with no payload, sent with its own DataType of 3.
+	/// </summary>
+	class StopWelvoDexRequest : CommandBase
+	{
+		public StopWelvoDexRequest(ICommandSerializer commandSerializer) : base(commandSerializer)
+		{
+		}
+
+		public override Message ToMessage()
+		{
+			// DataType 3 is used only by this command among those shown.
+			var message = new Message()
+			{
+				Priority = MessagePriority.High,
+				Data = CommandSerializer.Serialize<StopWelvoDexRequest>(this),
+				DataType = 3,
+				SourceModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetId = MessageConstants.TargetBroadcastId,
+				TargetModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+			};
+
+			return message;
+		}
+
+		public override string PrintObject()
+		{
+			return this.GetType().Name ?? "";
+		}
+	}
+}

@@ -1,0 +1,39 @@
+using AppLauncherHubModule.Constants;
+using Intel.Unite.Common.Command;
+using Intel.Unite.Common.Command.Serialize;
+using System;
+
+namespace AppLauncherHubModule.Models
+{
+	/// <summary>
+	/// Broadcast command with no payload of its own; only its type and DataType carry meaning.
+	/// </summary>
+	class WelvoDexLaunchRequest : CommandBase
+	{
+		public WelvoDexLaunchRequest(ICommandSerializer commandSerializer) : base(commandSerializer)
+		{
+		}
+
+		public override Message ToMessage()
+		{
+			// Source and target module are the same ID, so the message goes to this module's other
+			// instances.
+			var message = new Message()
+			{
+				Priority = MessagePriority.High,
+				Data = CommandSerializer.Serialize<WelvoDexLaunchRequest>(this),
+				DataType = 1,
+				SourceModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetId = MessageConstants.TargetBroadcastId,
+				TargetModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+			};
+
+			return message;
+		}
+
+		public override string PrintObject()
+		{
+			return this.GetType().Name ?? "";
+		}
+	}
+}

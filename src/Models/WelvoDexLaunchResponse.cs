@@ -1,0 +1,42 @@
+using Intel.Unite.Common.Command;
+using Intel.Unite.Common.Command.Serialize;
+using AppLauncherHubModule.Constants;
+using Newtonsoft.Json;
+using System;
+
+namespace AppLauncherHubModule.Models
+{
+	/// <summary>
+	/// Carries a WelvoDexResult back to this module's instances.
+	/// </summary>
+	class WelvoDexLaunchResponse : CommandBase
+	{
+		public WelvoDexLaunchResponse(ICommandSerializer commandSerializer) : base(commandSerializer)
+		{
+		}
+
+		public WelvoDexResult Result { get; set; }
+
+		public override Message ToMessage()
+		{
+			// DataType 2 is shared with AppLauncherRequest; the receiver needs more than DataType
+			// to deserialize the right type.
+			var message = new Message()
+			{
+				Priority = MessagePriority.High,
+				Data = CommandSerializer.Serialize<WelvoDexLaunchResponse>(this),
+				DataType = 2,
+				SourceModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetId = MessageConstants.TargetBroadcastId,
+				TargetModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+			};
+
+			return message;
+		}
+
+		public override string PrintObject()
+		{
+			return this.GetType().Name ?? "";
+		}
+	}
+}
