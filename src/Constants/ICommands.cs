@@ -23,6 +23,7 @@ namespace AppLauncherHubModule.Constants
         Success = 1,
         AlreadyStarted = 2,
         AlreadyStopped = 3,
-        InternalServerError = 4
+        InternalServerError = 4,
+        Error = 5
     }
 }

@@ -40,7 +40,13 @@ namespace AppLauncherHubModule.Constants
         {
             new ManifestFile {SourcePath = "welvoDexIntelUnitePlugin.dll", TargetPath = "welvoDexIntelUnitePlugin.dll"},
             new ManifestFile {SourcePath = "Newtonsoft.Json.dll", TargetPath = "Newtonsoft.Json.dll"},
-            new ManifestFile { SourcePath = "Ninject.dll", TargetPath= "Ninject.dll"}
+            new ManifestFile { SourcePath = "Ninject.dll", TargetPath= "Ninject.dll"},
+            // The Bitmap in Properties/Resources.resx is read through System.Resources.Extensions and these DLLs.
+            new ManifestFile { SourcePath = "System.Resources.Extensions.dll", TargetPath = "System.Resources.Extensions.dll" },
+            new ManifestFile { SourcePath = "System.Memory.dll", TargetPath = "System.Memory.dll" },
+            new ManifestFile { SourcePath = "System.Buffers.dll", TargetPath = "System.Buffers.dll" },
+            new ManifestFile { SourcePath = "System.Numerics.Vectors.dll", TargetPath = "System.Numerics.Vectors.dll" },
+            new ManifestFile { SourcePath = "System.Runtime.CompilerServices.Unsafe.dll", TargetPath = "System.Runtime.CompilerServices.Unsafe.dll" }
         };
     }
 }

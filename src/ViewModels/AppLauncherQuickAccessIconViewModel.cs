@@ -116,6 +116,9 @@ namespace AppLauncherHubModule.ViewModels
             _appNameText = appNameProperty == null ? "WhiteBoard" : appNameProperty.Property.Value;
             _actionText = "Launch " + _appNameText;
 
+            ConfigurationProperty appPathProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("AppPath"));
+            _appPath = appPathProperty == null ? string.Empty : appPathProperty.Property.Value;
+
             ConfigurationProperty iconNameProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("HubIconTitle"));
             _iconNameText = iconNameProperty == null ? "welvoDex" : iconNameProperty.Property.Value;
 
@@ -304,6 +307,8 @@ namespace AppLauncherHubModule.ViewModels
                         _childp = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(_appPath)).Single(proc => proc.Id != 0);
                         if (_childp != null) {
                             _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "_childp found, handle = " + _childp.Handle);
+                            _childp.EnableRaisingEvents = true;
+                            _childp.Exited += AppTerminatedHandler;
                         }
                     }
                 }
