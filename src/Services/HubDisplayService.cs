@@ -110,6 +110,9 @@ namespace AppLauncherHubModule.Services
 		public HubDisplayService(IHubDisplayManager hubDisplayManager)
 		{
 			_hubDisplayManager = hubDisplayManager;
+			_hubDisplayManager.ViewAllocated += OnViewAllocated;
+			_hubDisplayManager.ViewDeallocated += OnViewDeallocated;
+			_hubDisplayManager.ViewUpdated += OnViewUpdated;
 		}
 
 		public void AllocateUiInHubDisplayAsync(UniteImage image, HubAllocationInfo hubAllocationInfo, Action<Intel.Unite.Common.Display.Hub.HubAllocationResult> allocateCallback)
@@ -165,8 +168,8 @@ namespace AppLauncherHubModule.Services
 			return _hubDisplayManager.TryShowToastMessage(text, visibilityTime);
 		}
 
-		private void OnViewAllocated(object sender, DisplayView d) { }
-		private void OnViewDeallocated(object sender, Guid g) { }
-		private void OnViewUpdated(object sender, DisplayView d) { }
+		private void OnViewAllocated(object sender, DisplayView d) { ViewAllocated?.Invoke(this, d); }
+		private void OnViewDeallocated(object sender, Guid g) { ViewDeallocated?.Invoke(this, g); }
+		private void OnViewUpdated(object sender, DisplayView d) { ViewUpdated?.Invoke(this, d); }
 	}
 }

@@ -5,6 +5,8 @@ using AppLauncherHubModule.Interfaces;
 using AppLauncherHubModule.Models;
 using AppLauncherHubModule.Static;
 using Intel.Unite.Common.Command.Serialize;
+using Intel.Unite.Common.Display;
+using Intel.Unite.Common.Display.Hub;
 using Intel.Unite.Common.Logging;
 using Ninject;
 using Xunit;
@@ -36,6 +38,25 @@ namespace AppLauncherHubModule.Tests
 			Assert.Contains("a log line", hub.Log.ToString());
 			Assert.Equal(6, hub.Sender.Sent.Single().DataType);
 			Assert.Equal("Paint", kernel.Get<IConfigurationService>().GetModuleProperties(new Guid(Constants.ModuleConstants.ModuleId)).Single().Property.Value);
+		}
+
+		[Fact]
+		public void DisplayServiceHandsOnTheHubsViewEvents()
+		{
+			new StandInHub();
+			var displays = NinjectConfig.GetKernel().Get<IHubDisplayService>();
+			var events = new List<string>();
+			displays.ViewAllocated += (s, view) => events.Add("allocated " + view.Id);
+			displays.ViewDeallocated += (s, id) => events.Add("deallocated " + id);
+			HubAllocationResult result = null;
+			var info = new HubAllocationInfo { PhysicalDisplay = displays.AvailableDisplays[0], ViewType = HubDisplayViewType.HubOwner, Tag = Guid.NewGuid() };
+
+			displays.AllocateUiInHubDisplayAsync(new UniteImage(), info, r => result = r);
+			displays.DeallocateUiFromHubDisplayAsync(result.AllocatedView, r => { });
+
+			Assert.True(result.Success);
+			Assert.Same(info, result.AllocatedView.HubAllocationInfo);
+			Assert.Equal(new[] { "allocated " + result.AllocatedView.Id, "deallocated " + result.AllocatedView.Id }, events);
 		}
 
 		[Fact]

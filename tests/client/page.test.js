@@ -11,10 +11,11 @@ const read = (file) => fs.readFileSync(path.join(root, file), 'utf8');
 
 // Resolves once the page has sent its first request: the status request, sent when jQuery finds the page ready.
 async function openPage() {
+    // A function inserts each file as it is, as the module's string.Replace does (no $ patterns).
     const html = read('src/ClientUI/Source/HtmlContent.html')
-        .replace('{sitecss}', read('src/ClientUI/Source/css/site.css'))
-        .replace('{AppLauncherControlJS}', read('src/ClientUI/Source/js/AppLauncherControl.min.js'))
-        .replace('{JqueryJS}', read('node_modules/jquery/dist/jquery.min.js'))
+        .replace('{sitecss}', () => read('src/ClientUI/Source/css/site.css'))
+        .replace('{AppLauncherControlJS}', () => read('src/ClientUI/Source/js/AppLauncherControl.min.js'))
+        .replace('{JqueryJS}', () => read('node_modules/jquery/dist/jquery.min.js'))
         .replaceAll('{LaunchAppLabelJS}', 'Launch Paint')
         .replaceAll('{INPROGRESSTEXT}', 'Command in progress')
         .replaceAll('{StopAppLabelJS}', 'Stop Paint');
