@@ -45,21 +45,23 @@ test('asks for the status when it opens and shows the reply', { timeout: 5000 },
     assert.strictEqual(page.button.textContent, 'Stop Paint');
 });
 
-test('a click sends a launch with the button text and shows progress until the reply', { timeout: 5000 }, async () => {
+test('a click sends a launch with the button text and a status request, and shows progress until the status reply', { timeout: 5000 }, async () => {
     const page = await openPage();
 
     page.button.click();
     assert.deepStrictEqual(page.request(1), { DataType: 1, Priority: 2, MessageProperty: 'Launch Paint' });
+    assert.deepStrictEqual(page.request(2), { DataType: 5, Priority: 2, MessageProperty: '' });
     assert.strictEqual(page.button.disabled, true);
     assert.strictEqual(page.progress(), 'Command in progress');
 
-    page.reply(2, { Result: 1 });
+    page.reply(6, { Result: 1, WelvoDexLaunched: true });
     assert.strictEqual(page.button.textContent, 'Stop Paint');
     assert.strictEqual(page.button.disabled, false);
     assert.strictEqual(page.progress(), '');
 
     page.button.click();
-    assert.deepStrictEqual(page.request(2), { DataType: 3, Priority: 2, MessageProperty: 'Stop Paint' });
+    assert.deepStrictEqual(page.request(3), { DataType: 3, Priority: 2, MessageProperty: 'Stop Paint' });
+    assert.deepStrictEqual(page.request(4), { DataType: 5, Priority: 2, MessageProperty: '' });
     page.reply(4, { Result: 3 });
     assert.strictEqual(page.button.textContent, 'Launch Paint');
 });
