@@ -350,9 +350,8 @@ namespace AppLauncherHubModule
             string dvString = "";
             foreach (DisplayView displayView in displayViews)
             {
-                // Assumes every HubOwner view has HubAllocationInfo; a null one throws here, and
-                // no catch exists in this handler.
-                dvString = dvString + "[" + displayView.Id.ToString() + ", PhysicalDisplay:" + displayView.HubAllocationInfo.PhysicalDisplay?.ToString() + ", ModuleOwnerId:" + displayView.HubAllocationInfo.ModuleOwnerId.ToString() + ", ViewType:" + displayView.HubAllocationInfo.ViewType.ToString() + ", Tag:" + displayView.HubAllocationInfo.Tag?.ToString() + "]" + Environment.NewLine;
+                // A HubOwner view without HubAllocationInfo is logged with empty fields.
+                dvString = dvString + "[" + displayView.Id.ToString() + ", PhysicalDisplay:" + displayView.HubAllocationInfo?.PhysicalDisplay?.ToString() + ", ModuleOwnerId:" + displayView.HubAllocationInfo?.ModuleOwnerId.ToString() + ", ViewType:" + displayView.HubAllocationInfo?.ViewType.ToString() + ", Tag:" + displayView.HubAllocationInfo?.Tag?.ToString() + "]" + Environment.NewLine;
             }
             _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, num display views:" + displayViews.Count().ToString() + ", " + dvString);
             return;
@@ -369,6 +368,7 @@ namespace AppLauncherHubModule
 
         private void ShowOtherViewsControl()
         {
+            bool firstDisplay = true;
             foreach (PhysicalDisplay display in _hubDisplayService.AvailableDisplays)
             {
                 _loggingService.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, "in ShowOtherViewsControl(), looping through available displays.");
@@ -383,13 +383,17 @@ namespace AppLauncherHubModule
                     AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
                     appVM.AppTerminated += _quickAccessControlIconViewModel.OnAppTerminated;
                     appVM.ControlIdentifier = newGuid;
-                    // Clearing the delegate first means only the latest app view model responds to
-                    // ClosePresentationArea.
-                    _quickAccessControlIconViewModel.ClosePresentationArea = null;
+                    // The delegate is cleared before the first display's view only, so ClosePresentationArea
+                    // reaches the app view model of every display and none of an earlier launch.
+                    if (firstDisplay)
+                    {
+                        _quickAccessControlIconViewModel.ClosePresentationArea = null;
+                        firstDisplay = false;
+                    }
                     _quickAccessControlIconViewModel.ClosePresentationArea += (sender, eventArgs) =>
                     {
-                        // Closing the presentation area deallocates the view and then always
-                        // reports Success to clients.
+                        // Closing the presentation area deallocates this display's view and then
+                        // always reports Success to clients.
                         appVM.DeallocateCommand.Execute(sender);
                         var stopResponse = new StopWelvoDexResponse(_serializer);
                         stopResponse.Result = WelvoDexResult.Success;
@@ -677,6 +681,10 @@ namespace AppLauncherHubModule
         public override void Unload()
         {
             _loggingService.LogMessage(_moduleInfo.Id, LogLevel.Debug, _moduleInfo.Name, "AppLauncherHandlerModule.UnLoad");
+            _hubDisplayService.ViewAllocated -= OnViewAllocated;
+            RuntimeContext.DisplayManager.ViewAllocated -= OnViewAllocated;
+            RuntimeContext.DisplayManager.ViewDeallocated -= OnViewDeallocated;
+            RuntimeContext.DisplayManager.ViewUpdated -= OnViewUpdated;
         }
 
         public override void SessionKeyChanged(KeyValuePair sessionKey)

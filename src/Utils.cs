@@ -28,9 +28,12 @@ namespace AppLauncherHubModule
                 // A missing resource name makes GetManifestResourceStream return null, which the
                 // StreamReader constructor rejects; the catch then turns that into an empty
                 // string.
-                return new StreamReader(Assembly.GetExecutingAssembly()
-                                               .GetManifestResourceStream(name),
-                                               encoding).ReadToEnd();
+                using (var reader = new StreamReader(Assembly.GetExecutingAssembly()
+                                                           .GetManifestResourceStream(name),
+                                                           encoding))
+                {
+                    return reader.ReadToEnd();
+                }
             }
             catch (System.Exception)
             {

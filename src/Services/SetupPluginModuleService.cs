@@ -143,9 +143,9 @@ namespace AppLauncherHubModule.Services
 		{
 			try
 			{
-				// Ordinal sort puts the highest-named match first; for example
-				// "Intel.BCP.Utils.2.1" ranks before "Intel.BCP.Utils.10.0".
-				var dir = Directory.GetDirectories($"{Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath)}\\..\\..\\..\\packages", "Intel.BCP.Utils.*", SearchOption.TopDirectoryOnly).OrderByDescending(d => d).FirstOrDefault();
+				// The highest version comes first; for example "Intel.BCP.Utils.10.0" ranks before
+				// "Intel.BCP.Utils.2.1". A name that is no version ranks last.
+				var dir = Directory.GetDirectories($"{Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).AbsolutePath)}\\..\\..\\..\\packages", "Intel.BCP.Utils.*", SearchOption.TopDirectoryOnly).OrderByDescending(d => Version.TryParse(Path.GetFileName(d).Substring("Intel.BCP.Utils.".Length), out Version v) ? v : new Version()).FirstOrDefault();
 				if (string.IsNullOrEmpty(dir))
 				{
 					return GetFileVersion();
@@ -160,10 +160,9 @@ namespace AppLauncherHubModule.Services
 					var version = (Version)method.Invoke(instance, null);
 
 					var pipelineIidString = Environment.GetEnvironmentVariable("CI_PIPELINE_IID");
-					// TryParse writes 0 on failure, so a missing or bad variable gives 0, not -1,
-					// and the revision is then set to 0.
+					// A missing or bad variable keeps -1, and the revision is then left as it is.
 					var pipelineIid = -1;
-					int.TryParse(pipelineIidString, out pipelineIid);
+					pipelineIid = int.TryParse(pipelineIidString, out pipelineIid) ? pipelineIid : -1;
 
 					if (pipelineIid != -1)
 					{

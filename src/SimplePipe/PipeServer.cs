@@ -54,23 +54,26 @@ namespace SimplePipe
 
         public void Stop()
         {
-            m_bStopping = true;
+            lock (m_lockingObject)
+            {
+                m_bStopping = true;
 
-            try
-            {
-                if (m_PipeServer.IsConnected)
+                try
                 {
-                    m_PipeServer.Disconnect();
+                    if (m_PipeServer.IsConnected)
+                    {
+                        m_PipeServer.Disconnect();
+                    }
                 }
-            }
-            catch (Exception e)
-            {
-                Console.WriteLine(e.Message);
-            }
-            finally
-            {
-                m_PipeServer.Close();
-                m_PipeServer.Dispose();
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.Message);
+                }
+                finally
+                {
+                    m_PipeServer.Close();
+                    m_PipeServer.Dispose();
+                }
             }
         }
 
@@ -165,8 +168,17 @@ namespace SimplePipe
         private void EndReadCallBack(IAsyncResult result)
         {
             // Zero bytes means the client closed its end; that is the only path into the
-            // disconnect branch.
-            var nDataLen = m_PipeServer.EndRead(result);
+            // disconnect branch. A read still pending when Stop closes the stream fails here.
+            int nDataLen;
+            try
+            {
+                nDataLen = m_PipeServer.EndRead(result);
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.Message);
+                return;
+            }
             if (nDataLen > 0)
             {
                 var info = (Info) result.AsyncState;

@@ -155,7 +155,7 @@ namespace AppLauncherHubModule.ViewModels
                 if (disposing)
                 {
                     // Dispose of the child process if it exists and is still running.
-                    if (_isCreated && !_childp.HasExited)
+                    if (_isCreated && _childp != null && !_childp.HasExited)
                     {
                         _childp.Kill();
                     }
@@ -168,9 +168,11 @@ namespace AppLauncherHubModule.ViewModels
         {
             String _guid = ControlIdentifier.ToString();
             _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "Entered OnAppTerminated.  this.ControlIdentifier = " + _guid);
-            // Toggles the running state, so it stops the app only when the app is marked as
-            // running.
-            LaunchCloseAppCommandExecute(null);
+            // Toggles the running state only when the app is marked as running, so it only stops the app.
+            if (_applicationRunning)
+            {
+                LaunchCloseAppCommandExecute(null);
+            }
         }
 
         // Method provided for IParametersUserControl interface, called by the Hub to close the app.
@@ -301,14 +303,16 @@ namespace AppLauncherHubModule.ViewModels
                         // itself runs as its child.
                         p.WaitForExit();
                         int returnCode = p.ExitCode;
+                        p.Dispose();
                         _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "exit code: " + returnCode);
 
                         // Attempt to get a reference to the app's process through the fileName given in the config file.
-                        _childp = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(_appPath)).Single(proc => proc.Id != 0);
+                        _childp = Process.GetProcessesByName(Path.GetFileNameWithoutExtension(_appPath)).FirstOrDefault(proc => proc.Id != 0);
                         if (_childp != null) {
                             _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "_childp found, handle = " + _childp.Handle);
                             _childp.EnableRaisingEvents = true;
                             _childp.Exited += AppTerminatedHandler;
+                            _isCreated = true;
                         }
                     }
                 }
@@ -316,6 +320,8 @@ namespace AppLauncherHubModule.ViewModels
             catch (Exception ex)
             {
                 _loggingService.LogException(ControlIdentifier, "AppLauncherQuickAccessIcon", "Exception in AppLaunch(): ", ex);
+                _applicationRunning = false;
+                Action = "Launch " + _appNameText;
             }
         }
 
