@@ -160,9 +160,8 @@ namespace AppLauncherHubModule.Services
 					var version = (Version)method.Invoke(instance, null);
 
 					var pipelineIidString = Environment.GetEnvironmentVariable("CI_PIPELINE_IID");
-					// A missing or bad variable keeps -1, and the revision is then left as it is.
-					var pipelineIid = -1;
-					pipelineIid = int.TryParse(pipelineIidString, out pipelineIid) ? pipelineIid : -1;
+					// A missing or bad variable gives -1, and the revision is then left as it is.
+					var pipelineIid = int.TryParse(pipelineIidString, out int parsedIid) ? parsedIid : -1;
 
 					if (pipelineIid != -1)
 					{
