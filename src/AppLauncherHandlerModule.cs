@@ -59,7 +59,7 @@ namespace AppLauncherHubModule
 
         public AppLauncherHandlerModule(IModuleRuntimeContext runtimeContext) : base(runtimeContext) 
         {
-            RuntimeContext.LogManager.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Information, "welvoDex Launcher Plugin", "entering AppLauncherHandlerModule constructor");
+            RuntimeContext.LogManager.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Information, "welvoDex Launcher Plugin", "entering AppLauncherHandlerModule constructor");
             try
             {
                 FeatureModuleType = FeatureModuleType.Service;
@@ -85,7 +85,7 @@ namespace AppLauncherHubModule
             }
             catch (Exception e)
             {
-                RuntimeContext.LogManager.LogException(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), "welvoDex Launcher Plugin", "Error in constructor", e);
+                RuntimeContext.LogManager.LogException(Guid.Parse(ModuleConstants.ModuleId), "welvoDex Launcher Plugin", "Error in constructor", e);
 
             }
         }
@@ -155,7 +155,7 @@ namespace AppLauncherHubModule
                 var sitecss = await GetFileContentAsStringAsync("AppLauncherHubModule.ClientUI.Source.css.site.css");
                 var AppLauncherControlJS = await GetFileContentAsStringAsync("AppLauncherHubModule.ClientUI.Source.js.AppLauncherControl.min.js");
                 var JqueryJS = await GetFileContentAsStringAsync("AppLauncherHubModule.ClientUI.Source.js.jquery-3-3-1-min.js");
-                var module = RuntimeContext.ConfigurationManager.GetModuleProperties(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"));
+                var module = RuntimeContext.ConfigurationManager.GetModuleProperties(Guid.Parse(ModuleConstants.ModuleId));
                 var appNameProp = module.FirstOrDefault(p => p.Property.Key.Equals("AppName"));
                 // The app name defaults to "WhiteBoard" when the AppName property is absent; a
                 // present value is trimmed, so "  Board " becomes "Board".
@@ -291,18 +291,18 @@ namespace AppLauncherHubModule
                         {
                             // The message says "first 6" but logs eight characters of the owner
                             // id.
-                            _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "moduleOwnerId first 6 = " + displayView.HubAllocationInfo.ModuleOwnerId.ToString().Substring(0, 8));
+                            _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "moduleOwnerId first 6 = " + displayView.HubAllocationInfo.ModuleOwnerId.ToString().Substring(0, 8));
                             allocatedByModule = true;
                         }
                     }
                 }
                 if (allocatedByModule)
                 {
-                    _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, more than one display view in Presentation area, invoking Hide method on AppLauncherQuickAccessViewModel");
+                    _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, more than one display view in Presentation area, invoking Hide method on AppLauncherQuickAccessViewModel");
                     // Resume touches the WPF view model, so it runs on the UI dispatcher.
                     CurrentUiDispatcher.Invoke(new Action(() =>
                     {
-                        _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, detected client presenting, invoking hub resume");
+                        _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, detected client presenting, invoking hub resume");
                         AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
                         _quickAccessControlIconViewModel.Resume();
                     }));
@@ -317,7 +317,7 @@ namespace AppLauncherHubModule
 
         public void OnViewDeallocated(object sender, Guid g)
         {
-            _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewDeallocated");
+            _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewDeallocated");
 
             Collection<DisplayView> displayViews = _hubDisplayService.GetAllDisplayViews(HubDisplayViewType.HubOwner);
             bool allocatedByModule = false;
@@ -329,14 +329,14 @@ namespace AppLauncherHubModule
                     // HubOwner view has an owner outside the "000000" prefix.
                     if (!displayView.HubAllocationInfo.ModuleOwnerId.ToString().Substring(0, 6).Equals("000000"))
                     {
-                        _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "moduleOwnerId first 6 = " + displayView.HubAllocationInfo.ModuleOwnerId.ToString().Substring(0, 8));
+                        _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "moduleOwnerId first 6 = " + displayView.HubAllocationInfo.ModuleOwnerId.ToString().Substring(0, 8));
                         allocatedByModule = true;
                     }
                 }
             }
             if (!allocatedByModule)
             {
-                _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewDeallocated, invoking Suspend");
+                _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewDeallocated, invoking Suspend");
                 // Unlike OnViewAllocated this calls Suspend without the dispatcher, on whatever
                 // thread raised the event.
                 AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
@@ -345,7 +345,7 @@ namespace AppLauncherHubModule
         }
         public void OnViewUpdated(object sender, DisplayView e)
         {
-            _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewUpdated");
+            _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewUpdated");
             Collection<DisplayView> displayViews = _hubDisplayService.GetAllDisplayViews(HubDisplayViewType.HubOwner);
             string dvString = "";
             foreach (DisplayView displayView in displayViews)
@@ -353,7 +353,7 @@ namespace AppLauncherHubModule
                 // A HubOwner view without HubAllocationInfo is logged with empty fields.
                 dvString = dvString + "[" + displayView.Id.ToString() + ", PhysicalDisplay:" + displayView.HubAllocationInfo?.PhysicalDisplay?.ToString() + ", ModuleOwnerId:" + displayView.HubAllocationInfo?.ModuleOwnerId.ToString() + ", ViewType:" + displayView.HubAllocationInfo?.ViewType.ToString() + ", Tag:" + displayView.HubAllocationInfo?.Tag?.ToString() + "]" + Environment.NewLine;
             }
-            _loggingService.LogMessage(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, num display views:" + displayViews.Count().ToString() + ", " + dvString);
+            _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, num display views:" + displayViews.Count().ToString() + ", " + dvString);
             return;
         }
         private void ShowChildControls()

@@ -1,3 +1,4 @@
+using AppLauncherHubModule.Constants;
 using AppLauncherHubModule.Models;
 using Intel.Unite.Common.Command;
 using Intel.Unite.Common.Command.Serialize;
@@ -25,12 +26,12 @@ namespace AppLauncherHubModule.Models
 			var message = new Message()
 			{
 				Priority = MessagePriority.High,
-				SourceId = System.Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				SourceId = System.Guid.Parse(ModuleConstants.ModuleId),
 				Data = CommandSerializer.Serialize<AppLauncherResponse>(this),
 				DataType = 1,
-				SourceModuleId = System.Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				SourceModuleId = System.Guid.Parse(ModuleConstants.ModuleId),
 				TargetId = MessageConstants.TargetBroadcastId,
-				TargetModuleId = System.Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetModuleId = System.Guid.Parse(ModuleConstants.ModuleId),
 			};
 
 			return message;

@@ -22,9 +22,9 @@ namespace AppLauncherHubModule.Models
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<StopWelvoDexRequest>(this),
 				DataType = 3,
-				SourceModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				SourceModuleId = Guid.Parse(ModuleConstants.ModuleId),
 				TargetId = MessageConstants.TargetBroadcastId,
-				TargetModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),
 			};
 
 			return message;

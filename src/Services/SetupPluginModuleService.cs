@@ -28,7 +28,7 @@ namespace AppLauncherHubModule.Services
 			{
 				Description = "Intel Unite® Plugin for welvoDex Launching",
 				Copyright = "SyvoMex Corporation 2019-2020",
-				Id = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"),
+				Id = Guid.Parse(ModuleConstants.ModuleId),
 				Name = "welvoDex Launcher Plugin",
 				SupportedPlatforms = (ModuleSupportedPlatform)15,
 				Version = GetVersion()
@@ -52,7 +52,7 @@ namespace AppLauncherHubModule.Services
 			manifest.Files.Windows = ModuleConstants.ModuleFiles;
 			manifest.Installers = new Collection<ManifestInstaller>();
 			manifest.MinimumUniteVersion = Version.Parse("1.0.0.0");
-			manifest.ModuleId = Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b");
+			manifest.ModuleId = Guid.Parse(ModuleConstants.ModuleId);
 			manifest.ModuleVersion = GetVersion();
 			manifest.Name = new MultiLanguageString("welvoDex Launcher Plugin");
 			// Keys are looked up by name elsewhere, so renaming one separates it from values

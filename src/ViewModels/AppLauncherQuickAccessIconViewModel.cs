@@ -1,3 +1,4 @@
+using AppLauncherHubModule.Constants;
 using AppLauncherHubModule.Interfaces;
 using AppLauncherHubModule.Static;
 using AppLauncherHubModule.Utility;
@@ -108,7 +109,7 @@ namespace AppLauncherHubModule.ViewModels
             _configurationService = kernel.Get<IConfigurationService>();
 
             // Configure the path to the module's app.
-            List<ConfigurationProperty> configParamList = _configurationService.GetModuleProperties(Guid.Parse("9c860efc-0dde-43d3-9dd7-1d7e4772ec0b"));
+            List<ConfigurationProperty> configParamList = _configurationService.GetModuleProperties(Guid.Parse(ModuleConstants.ModuleId));
 
             ConfigurationProperty appNameProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("AppName"));
             // Each setting falls back to a default when its key is absent from the module's
