@@ -59,7 +59,7 @@ namespace AppLauncherHubModule
 
         public AppLauncherHandlerModule(IModuleRuntimeContext runtimeContext) : base(runtimeContext) 
         {
-            RuntimeContext.LogManager.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Information, "welvoDex Launcher Plugin", "entering AppLauncherHandlerModule constructor");
+            RuntimeContext.LogManager.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Information, ModuleConstants.Name, "entering AppLauncherHandlerModule constructor");
             try
             {
                 FeatureModuleType = FeatureModuleType.Service;
@@ -85,7 +85,7 @@ namespace AppLauncherHubModule
             }
             catch (Exception e)
             {
-                RuntimeContext.LogManager.LogException(Guid.Parse(ModuleConstants.ModuleId), "welvoDex Launcher Plugin", "Error in constructor", e);
+                RuntimeContext.LogManager.LogException(Guid.Parse(ModuleConstants.ModuleId), ModuleConstants.Name, "Error in constructor", e);
 
             }
         }
@@ -159,7 +159,7 @@ namespace AppLauncherHubModule
                 var appNameProp = module.FirstOrDefault(p => p.Property.Key.Equals("AppName"));
                 // The app name defaults to "WhiteBoard" when the AppName property is absent; a
                 // present value is trimmed, so "  Board " becomes "Board".
-                var appName = appNameProp == null ? "WhiteBoard" : appNameProp.Property.Value.Trim();
+                var appName = appNameProp == null ? ModuleConstants.AppName : appNameProp.Property.Value.Trim();
                 var html = await GetFileContentAsStringAsync("AppLauncherHubModule.ClientUI.Source.HtmlContent.html");
                 // Any fragment that failed to load is null, and Replace with null deletes the
                 // placeholder rather than throwing.

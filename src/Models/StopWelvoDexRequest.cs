@@ -21,7 +21,7 @@ namespace AppLauncherHubModule.Models
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<StopWelvoDexRequest>(this),
-				DataType = 3,
+				DataType = (ushort)Commands.StopWelvoDexRequest,
 				SourceModuleId = Guid.Parse(ModuleConstants.ModuleId),
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),

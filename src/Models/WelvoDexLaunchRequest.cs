@@ -22,7 +22,7 @@ namespace AppLauncherHubModule.Models
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<WelvoDexLaunchRequest>(this),
-				DataType = 1,
+				DataType = (ushort)Commands.WelvoDexLaunchRequest,
 				SourceModuleId = Guid.Parse(ModuleConstants.ModuleId),
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),

@@ -25,7 +25,7 @@ namespace AppLauncherHubModule.Models
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<WelvoDexLaunchResponse>(this),
-				DataType = 2,
+				DataType = (ushort)Commands.WelvoDexLaunchResponse,
 				SourceModuleId = Guid.Parse(ModuleConstants.ModuleId),
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),

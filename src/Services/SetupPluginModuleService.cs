@@ -26,10 +26,10 @@ namespace AppLauncherHubModule.Services
 		{
 			ModuleInfo info = new ModuleInfo()
 			{
-				Description = "Intel Unite® Plugin for welvoDex Launching",
-				Copyright = "SyvoMex Corporation 2019-2020",
+				Description = ModuleConstants.Description,
+				Copyright = ModuleConstants.Copyright,
 				Id = Guid.Parse(ModuleConstants.ModuleId),
-				Name = "welvoDex Launcher Plugin",
+				Name = ModuleConstants.Name,
 				SupportedPlatforms = (ModuleSupportedPlatform)15,
 				Version = GetVersion()
 			};
@@ -43,18 +43,18 @@ namespace AppLauncherHubModule.Services
 		{
 			ModuleManifest manifest = new ModuleManifest()
 			{
-				EntryPoint = "welvoDexIntelUnitePlugin.dll",
+				EntryPoint = ModuleConstants.ModuleEntryPoint,
 				Owner = (UniteModuleOwner)1,
-				Description = new MultiLanguageString("welvoDex Launcher Plugin"),
+				Description = new MultiLanguageString(ModuleConstants.Name),
 				Files = new ManifestOsSet(),
 			};
 			// Module files come from ModuleConstants so the file list is kept in one place.
 			manifest.Files.Windows = ModuleConstants.ModuleFiles;
 			manifest.Installers = new Collection<ManifestInstaller>();
-			manifest.MinimumUniteVersion = Version.Parse("1.0.0.0");
+			manifest.MinimumUniteVersion = Version.Parse(ModuleConstants.ManifestMinimumUniteVersion);
 			manifest.ModuleId = Guid.Parse(ModuleConstants.ModuleId);
 			manifest.ModuleVersion = GetVersion();
-			manifest.Name = new MultiLanguageString("welvoDex Launcher Plugin");
+			manifest.Name = new MultiLanguageString(ModuleConstants.Name);
 			// Keys are looked up by name elsewhere, so renaming one separates it from values
 			// already stored; only AppWindowCaption may be empty.
 			manifest.Settings = new Collection<ConfigurationSetting>
@@ -65,7 +65,7 @@ namespace AppLauncherHubModule.Services
 						  // delay default is 7500 ms, 7.5 seconds.
 						  KeyName = "AppName",
 						  Type = ConfigurationSettingType.String,
-						  DefaultValue = "WhiteBoard",
+						  DefaultValue = ModuleConstants.AppName,
 						  Name = new MultiLanguageString("Application Name"),
 						  Description =	new MultiLanguageString ("This is the name of the configured application."),
 						  UnitType = new MultiLanguageString(),
@@ -77,7 +77,7 @@ namespace AppLauncherHubModule.Services
 						{
 							KeyName = "HubIconTitle",
 							Type = ConfigurationSettingType.String,
-							DefaultValue = "welvoDex",
+							DefaultValue = ModuleConstants.HubIconTitle,
 							Name = new MultiLanguageString ("Hub Icon Title"),
 							Description = new MultiLanguageString("Displays above the icon on the Intel Unite® Hub that launches the plugin."),
 							UnitType = new MultiLanguageString(),
@@ -89,7 +89,7 @@ namespace AppLauncherHubModule.Services
 						{
 							KeyName = "AppWindowCaption",
 							Type = ConfigurationSettingType.String,
-							DefaultValue = "welvoDex MainWindow",
+							DefaultValue = ModuleConstants.HostedApplicationWindowCaption,
 							Name = new MultiLanguageString("Application's Window Caption"),
 							Description = new MultiLanguageString(string.Join(Environment.NewLine, new string[]
 							{
@@ -113,7 +113,7 @@ namespace AppLauncherHubModule.Services
 						{
 							KeyName = "AppLoadDelayMilliseconds",
 							Type = ConfigurationSettingType.Int32,
-							DefaultValue = (7500).ToString(),
+							DefaultValue = ModuleConstants.ApplicationLoadingDelayMilliseconds.ToString(),
 							Name = new MultiLanguageString("Application Loading Delay (milliseconds)"),
 							Description = new MultiLanguageString("This is the wait time provided to the application so that it can start before the hub overlays its window onto the presentation area."),
 							UnitType = new MultiLanguageString(),

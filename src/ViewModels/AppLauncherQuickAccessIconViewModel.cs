@@ -114,14 +114,14 @@ namespace AppLauncherHubModule.ViewModels
             ConfigurationProperty appNameProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("AppName"));
             // Each setting falls back to a default when its key is absent from the module's
             // configuration.
-            _appNameText = appNameProperty == null ? "WhiteBoard" : appNameProperty.Property.Value;
+            _appNameText = appNameProperty == null ? ModuleConstants.AppName : appNameProperty.Property.Value;
             _actionText = "Launch " + _appNameText;
 
             ConfigurationProperty appPathProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("AppPath"));
             _appPath = appPathProperty == null ? string.Empty : appPathProperty.Property.Value;
 
             ConfigurationProperty iconNameProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("HubIconTitle"));
-            _iconNameText = iconNameProperty == null ? "welvoDex" : iconNameProperty.Property.Value;
+            _iconNameText = iconNameProperty == null ? ModuleConstants.HubIconTitle : iconNameProperty.Property.Value;
 
             ConfigurationProperty captionProperty = configParamList.FirstOrDefault(p => p.Property.Key.Equals("AppWindowCaption"));
             string configAppCaption = captionProperty == null ? string.Empty : captionProperty.Property.Value;
