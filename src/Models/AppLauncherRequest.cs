@@ -21,7 +21,7 @@ namespace AppLauncherHubModule.Models
 		{
 			// DataType 2 tells the receiver which command type to deserialize; it must stay
 			// distinct from the types of the other commands.
-			var message = new Message()
+			return new Message()
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize(this),
@@ -30,8 +30,6 @@ namespace AppLauncherHubModule.Models
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),
 			};
-
-			return message;
 		}
 
 		/// <summary>

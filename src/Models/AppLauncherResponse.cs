@@ -23,7 +23,7 @@ namespace AppLauncherHubModule.Models
 		{
 			// DataType 1 is also used by WelvoDexLaunchRequest, so a receiver cannot tell these
 			// two apart by DataType alone.
-			var message = new Message()
+			return new Message()
 			{
 				Priority = MessagePriority.High,
 				SourceId = System.Guid.Parse(ModuleConstants.ModuleId),
@@ -33,8 +33,6 @@ namespace AppLauncherHubModule.Models
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = System.Guid.Parse(ModuleConstants.ModuleId),
 			};
-
-			return message;
 		}
 
 		public override string PrintObject()

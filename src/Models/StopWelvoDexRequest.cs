@@ -17,7 +17,7 @@ namespace AppLauncherHubModule.Models
 		public override Message ToMessage()
 		{
 			// DataType 3 is used only by this command among those shown.
-			var message = new Message()
+			return new Message()
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<StopWelvoDexRequest>(this),
@@ -26,8 +26,6 @@ namespace AppLauncherHubModule.Models
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),
 			};
-
-			return message;
 		}
 
 		public override string PrintObject()

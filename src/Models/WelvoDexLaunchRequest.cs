@@ -18,7 +18,7 @@ namespace AppLauncherHubModule.Models
 		{
 			// Source and target module are the same ID, so the message goes to this module's other
 			// instances.
-			var message = new Message()
+			return new Message()
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<WelvoDexLaunchRequest>(this),
@@ -27,8 +27,6 @@ namespace AppLauncherHubModule.Models
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),
 			};
-
-			return message;
 		}
 
 		public override string PrintObject()

@@ -21,7 +21,7 @@ namespace AppLauncherHubModule.Models
 		{
 			// DataType 2 is shared with AppLauncherRequest; the receiver needs more than DataType
 			// to deserialize the right type.
-			var message = new Message()
+			return new Message()
 			{
 				Priority = MessagePriority.High,
 				Data = CommandSerializer.Serialize<WelvoDexLaunchResponse>(this),
@@ -30,8 +30,6 @@ namespace AppLauncherHubModule.Models
 				TargetId = MessageConstants.TargetBroadcastId,
 				TargetModuleId = Guid.Parse(ModuleConstants.ModuleId),
 			};
-
-			return message;
 		}
 
 		public override string PrintObject()

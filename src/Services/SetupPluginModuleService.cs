@@ -131,8 +131,7 @@ namespace AppLauncherHubModule.Services
 		/// </summary>
 		private static Version GetFileVersion()
 		{
-			var result = new Version(FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
-			return result;
+			return new Version(FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location).FileVersion);
 		}
 
 		/// <summary>

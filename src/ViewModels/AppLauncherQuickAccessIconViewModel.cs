@@ -167,8 +167,7 @@ namespace AppLauncherHubModule.ViewModels
 
         public void OnAppTerminated(object sender, EventArgs eventArgs)
         {
-            String _guid = ControlIdentifier.ToString();
-            _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "Entered OnAppTerminated.  this.ControlIdentifier = " + _guid);
+            _loggingService.LogMessage(ControlIdentifier, LogLevel.Debug, "AppLauncherQuickAccessIcon", "Entered OnAppTerminated.  this.ControlIdentifier = " + ControlIdentifier);
             // Toggles the running state only when the app is marked as running, so it only stops the app.
             if (_applicationRunning)
             {
