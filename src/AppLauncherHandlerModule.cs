@@ -210,11 +210,11 @@ namespace AppLauncherHubModule
                     // The field is overwritten on each pass, so after the loop it holds only the
                     // last display's icon; the handlers below that read it use that one.
                     _quickAccessControlIcon = new AppLauncherQuickAccessIcon();
-                    AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
-                    _quickAccessControlIconViewModel.ShowPresentationArea += OnAutoOpenQuickAccess;
-                    _quickAccessControlIconViewModel.HideHub += OnHideHub;
-                    _quickAccessControlIconViewModel.ShowHub += OnShowHub;
-                    _quickAccessControlIconViewModel.ControlIdentifier = newGuid;
+                    AppLauncherQuickAccessIconViewModel quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
+                    quickAccessControlIconViewModel.ShowPresentationArea += OnAutoOpenQuickAccess;
+                    quickAccessControlIconViewModel.HideHub += OnHideHub;
+                    quickAccessControlIconViewModel.ShowHub += OnShowHub;
+                    quickAccessControlIconViewModel.ControlIdentifier = newGuid;
 
                 }));
 
@@ -222,15 +222,15 @@ namespace AppLauncherHubModule
                 {
 
                     _quickAccessControl = new AppLauncherQuickAccessControl();
-                    AppLauncherQuickAccessViewModel _quickAccessControlViewModel = (AppLauncherQuickAccessViewModel)_quickAccessControl.DataContext;
-                    _quickAccessControlViewModel.AllocateChildControls += OnAllocateChildControls;
-                    _quickAccessControlViewModel.Deallocated += OnDeAllocateViewQuickAccess;
-                    _quickAccessControlViewModel.HideQuickAccess += OnHideQuickAccess;
-                    _quickAccessControlViewModel.ControlIdentifier = newGuid;
+                    AppLauncherQuickAccessViewModel quickAccessControlViewModel = (AppLauncherQuickAccessViewModel)_quickAccessControl.DataContext;
+                    quickAccessControlViewModel.AllocateChildControls += OnAllocateChildControls;
+                    quickAccessControlViewModel.Deallocated += OnDeAllocateViewQuickAccess;
+                    quickAccessControlViewModel.HideQuickAccess += OnHideQuickAccess;
+                    quickAccessControlViewModel.ControlIdentifier = newGuid;
 
                 }));
 
-                HubAllocationInfo allInfo = new HubAllocationInfo()
+                HubAllocationInfo iconAllocationInfo = new HubAllocationInfo()
                 {
                     PhysicalDisplay = display,
                     ModuleOwnerId = ModuleInfo.Id,
@@ -239,7 +239,7 @@ namespace AppLauncherHubModule
                     Tag = newGuid
                 };
 
-                HubAllocationInfo allInfo1 = new HubAllocationInfo()
+                HubAllocationInfo menuAllocationInfo = new HubAllocationInfo()
                 {
                     PhysicalDisplay = display,
                     ModuleOwnerId = ModuleInfo.Id,
@@ -252,8 +252,8 @@ namespace AppLauncherHubModule
                 {
                     // Allocation is asynchronous; views reach the dictionaries only when the
                     // callbacks run, so lookups made before that throw KeyNotFoundException.
-                    AllocatedControl(_quickAccessControlIcon, allInfo, AllocateCallBackQuickAccessIcon);
-                    AllocatedControl(_quickAccessControl, allInfo1, AllocateCallBackQuickAccess);
+                    AllocatedControl(_quickAccessControlIcon, iconAllocationInfo, AllocateCallBackQuickAccessIcon);
+                    AllocatedControl(_quickAccessControl, menuAllocationInfo, AllocateCallBackQuickAccess);
                 }
                 catch (Exception e)
                 {
@@ -303,8 +303,8 @@ namespace AppLauncherHubModule
                     CurrentUiDispatcher.Invoke(new Action(() =>
                     {
                         _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewAllocated, detected client presenting, invoking hub resume");
-                        AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
-                        _quickAccessControlIconViewModel.Resume();
+                        AppLauncherQuickAccessIconViewModel quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
+                        quickAccessControlIconViewModel.Resume();
                     }));
                 }
             }
@@ -339,8 +339,8 @@ namespace AppLauncherHubModule
                 _loggingService.LogMessage(Guid.Parse(ModuleConstants.ModuleId), LogLevel.Debug, "AppLauncherHandlerModule", "in OnViewDeallocated, invoking Suspend");
                 // Unlike OnViewAllocated this calls Suspend without the dispatcher, on whatever
                 // thread raised the event.
-                AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
-                _quickAccessControlIconViewModel.Suspend();
+                AppLauncherQuickAccessIconViewModel quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
+                quickAccessControlIconViewModel.Suspend();
             }
         }
         public void OnViewUpdated(object sender, DisplayView e)
@@ -380,17 +380,17 @@ namespace AppLauncherHubModule
                     _appControl = new AppControl(_hubDisplayService, display.Id);
                     AppViewModel appVM = (AppViewModel)_appControl.DataContext;
                     appVM.DeallocateView += OnDeallocateViewApp;
-                    AppLauncherQuickAccessIconViewModel _quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
-                    appVM.AppTerminated += _quickAccessControlIconViewModel.OnAppTerminated;
+                    AppLauncherQuickAccessIconViewModel quickAccessControlIconViewModel = (AppLauncherQuickAccessIconViewModel)_quickAccessControlIcon.DataContext;
+                    appVM.AppTerminated += quickAccessControlIconViewModel.OnAppTerminated;
                     appVM.ControlIdentifier = newGuid;
                     // The delegate is cleared before the first display's view only, so ClosePresentationArea
                     // reaches the app view model of every display and none of an earlier launch.
                     if (firstDisplay)
                     {
-                        _quickAccessControlIconViewModel.ClosePresentationArea = null;
+                        quickAccessControlIconViewModel.ClosePresentationArea = null;
                         firstDisplay = false;
                     }
-                    _quickAccessControlIconViewModel.ClosePresentationArea += (sender, eventArgs) =>
+                    quickAccessControlIconViewModel.ClosePresentationArea += (sender, eventArgs) =>
                     {
                         // Closing the presentation area deallocates this display's view and then
                         // always reports Success to clients.
@@ -403,7 +403,7 @@ namespace AppLauncherHubModule
                 }));
 
 
-                HubAllocationInfo allInfo = new HubAllocationInfo()
+                HubAllocationInfo presentationAllocationInfo = new HubAllocationInfo()
                 {
                     PhysicalDisplay = display,
                     ModuleOwnerId = ModuleInfo.Id,
@@ -414,7 +414,7 @@ namespace AppLauncherHubModule
 
                 // The Status and Authentication allocation infos are built but only the HubOwner
                 // view is allocated.
-                HubAllocationInfo allInfo1 = new HubAllocationInfo()
+                HubAllocationInfo statusAllocationInfo = new HubAllocationInfo()
                 {
                     PhysicalDisplay = display,
                     ModuleOwnerId = ModuleInfo.Id,
@@ -423,7 +423,7 @@ namespace AppLauncherHubModule
                     Tag = newGuid
                 };
 
-                HubAllocationInfo allInfo2 = new HubAllocationInfo()
+                HubAllocationInfo authenticationAllocationInfo = new HubAllocationInfo()
                 {
                     PhysicalDisplay = display,
                     ModuleOwnerId = ModuleInfo.Id,
@@ -434,7 +434,7 @@ namespace AppLauncherHubModule
 
                 try
                 {
-                    AllocatedControl(_appControl, allInfo, AllocateCallBackAppControl);
+                    AllocatedControl(_appControl, presentationAllocationInfo, AllocateCallBackAppControl);
                 }
                 catch (Exception e)
                 {
@@ -732,7 +732,7 @@ namespace AppLauncherHubModule
                 // The payload is UTF-8 JSON; MessageProperty is shown as a toast for launch and
                 // stop requests.
                 var jsonMessageObject = JsonConvert.DeserializeObject<JsonMessageObject>(jsonString);
-                var message_property = jsonMessageObject.MessageProperty;
+                var messageProperty = jsonMessageObject.MessageProperty;
                 // DataType selects the command; unknown values fall through the switch with no
                 // response.
                 switch ((Commands)message.DataType)
@@ -763,7 +763,7 @@ namespace AppLauncherHubModule
                         try
                         {
                             // The toast shows for 5 seconds on launch and 15 on stop.
-                            _hubDisplayService.TryShowToastMessage(message_property, 5);
+                            _hubDisplayService.TryShowToastMessage(messageProperty, 5);
                             CurrentUiDispatcher.Invoke(() =>
                             {
                                 // An already running app gets AlreadyStarted; otherwise the
@@ -792,7 +792,7 @@ namespace AppLauncherHubModule
                     case Commands.StopWelvoDexRequest:
                         try
                         {
-                            _hubDisplayService.TryShowToastMessage(message_property, 15);
+                            _hubDisplayService.TryShowToastMessage(messageProperty, 15);
 
                             CurrentUiDispatcher.Invoke(() =>
                             {

@@ -16,11 +16,11 @@ namespace AppLauncherHubModule.UI
 		/// Builds the view model from the display service and display ID; the resize handler and
 		/// the delayed embed both cast DataContext back to AppViewModel.
 		/// </summary>
-		public AppControl(IHubDisplayService p_pHubDisplayService, Guid p_displayID)
+		public AppControl(IHubDisplayService hubDisplayService, Guid displayId)
 		{
 			this.InitializeComponent();
 			this.SizeChanged += new SizeChangedEventHandler(this.OnResize);
-			this.DataContext = new AppViewModel(p_pHubDisplayService, p_displayID);
+			this.DataContext = new AppViewModel(hubDisplayService, displayId);
 		}
 
 		/// <summary>
