@@ -36,7 +36,7 @@ namespace HubHost
 			var module = new AppLauncherHandlerModule(context) { CurrentUiDispatcher = Dispatcher.CurrentDispatcher };
 			module.Load();
 
-			var commands = new Dictionary<string, int> { { "status", 5 }, { "launch", 1 }, { "stop", 3 } };
+			var commands = new Dictionary<string, int> { { "status", (int)Commands.UiDataRequest }, { "launch", (int)Commands.WelvoDexLaunchRequest }, { "stop", (int)Commands.StopWelvoDexRequest } };
 			new Thread(() =>
 			{
 				Console.WriteLine("Type: status | launch TEXT | stop TEXT (an empty line quits)");
